@@ -50,8 +50,12 @@ namespace JALTAVIK {
 
 		private string fileName;
 		// status string
-		[DllImport("netcdf.dll")]
-		public static extern string nc_strerror ([MarshalAs(UnmanagedType.I4)]int errorCode);
+		// The message is the library's own static text, so it is copied and never freed here.
+		[DllImport("netcdf.dll", EntryPoint="nc_strerror")]
+		private static extern IntPtr nc_strerror_ptr ([MarshalAs(UnmanagedType.I4)]int errorCode);
+		public static string nc_strerror (int errorCode) {
+			return Marshal.PtrToStringAnsi(nc_strerror_ptr(errorCode));
+		}
 		// file managenet
 		[DllImport("netcdf.dll")]
 		public static extern int nc_create (string path,[MarshalAs(UnmanagedType.I4)] cmode cmode, out int ncid);

@@ -4,10 +4,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 
 namespace JALTAVIK {
-    delegate void addInfoDel(string listItem);
-    delegate void addFileDel(string filePath, int infoIndex);
-    delegate int findIndexDel(string desiredItem);
-
     /// <summary>
     /// Overview map with a drag-to-select box; the selection is kept in client pixels (x0,y0 to
     /// x1,y1) and only turned into map cells by getBounds.
