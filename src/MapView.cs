@@ -183,7 +183,9 @@ namespace JALTAVIK
                 pixel = (RGBPixel*)bytePixel;
             }
             bmp.UnlockBits(bmpData);
-            return bmp;
+            // Mono's libgdiplus draws nothing for a 24-bit bitmap at least as large as its
+            // PictureBox, so the picture boxes are handed a 32-bit copy.
+            return new Bitmap(bmp);
         }
 
         //called when a border of a particular color is wanted around the picture
