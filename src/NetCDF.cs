@@ -95,7 +95,7 @@ namespace JALTAVIK {
 		[DllImport("netcdf.dll")]
 		public static extern int nc_put_att_text (int ncid, int varid, string name, int attributeLength, string attribute);
 		[DllImport("netcdf.dll")]
-		public static extern int nc_get_att_text (int ncid, int varid, string name, StringBuilder attribute);
+		public static extern int nc_get_att_text (int ncid, int varid, string name, byte[] attribute);
 		[DllImport("netcdf.dll")]
 		private static extern int nc_inq_attlen (int ncid, int varid, string name, out IntPtr length);
 		[DllImport("netcdf.dll")]
@@ -903,9 +903,11 @@ namespace JALTAVIK {
 				// length lookup fails, the buffer stays at 200.
 				capacity = Math.Max(capacity, checked((int)length.ToInt64() + 1));
 			}
-			StringBuilder s = new StringBuilder(capacity);
+			// Read into bytes: under Mono a StringBuilder buffer sometimes comes back empty, and the
+			// library writes the text without a terminator.
+			byte[] s = new byte[capacity];
 			nc_get_att_text(ncid, varid, name, s);
-			return s.ToString();
+			return Encoding.UTF8.GetString(s).TrimEnd('\0');
 		}
 		
 		/// <summary>
