@@ -21,6 +21,8 @@ namespace JALTAVIK
         public Cursor()
         {
             BackColor = Color.Black;
+            // The crosshair's own size, since under Mono the region does not cut the control down.
+            Size = new Size(17, 17);
             makeNewCursor();
         }
 

@@ -39,6 +39,11 @@ namespace JALTAVIK {
             this.MouseDown += new MouseEventHandler(Thumbnail_MouseDown);
             this.MouseMove += new MouseEventHandler(Thumbnail_MouseMove);
             this.MouseUp += new MouseEventHandler(Thumbnail_MouseUp);
+            // Under Mono the empty region clips only the painting, so the overlay, which shares
+            // this control's origin and size, receives the mouse and hands it on.
+            selectionBox.MouseDown += new MouseEventHandler(Thumbnail_MouseDown);
+            selectionBox.MouseMove += new MouseEventHandler(Thumbnail_MouseMove);
+            selectionBox.MouseUp += new MouseEventHandler(Thumbnail_MouseUp);
             // Shows the whole grid with a margin of 4 cells before and 3 after each edge, so a map
             // 100 columns wide spans -4 to 103.
             displayedArea = new DBounds(-4, map.NCols + 3, -4, map.NRows + 3);
