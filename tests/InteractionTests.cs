@@ -33,7 +33,7 @@ namespace JALTAVIK.Tests
         [Fact]
         public void DragInTheThumbnailZoomsEveryViewAndFullExtentRestoresIt()
         {
-            using (MainForm form = MainFormTests.Build(new List<TimeSeries>()))
+            using (MainForm form = TestData.Build(new List<TimeSeries>()))
             {
                 List<KView> views = TestData.FindAll<KView>(form);
                 DBounds full = views[0].GetSelectedArea();
@@ -58,7 +58,7 @@ namespace JALTAVIK.Tests
         [Fact]
         public void ClickingAMapOrTypingAPointShowsItsUtmAndValues()
         {
-            using (MainForm form = MainFormTests.Build(new List<TimeSeries>()))
+            using (MainForm form = TestData.Build(new List<TimeSeries>()))
             {
                 List<KView> views = TestData.FindAll<KView>(form);
                 TextBox[] utm = TestData.Field<TextBox[]>(TestData.FindAll<ToolPanel>(form).Single(), "utmBoxes");
@@ -95,7 +95,7 @@ namespace JALTAVIK.Tests
         [Fact]
         public void DateButtonsStepAndWrapAndAnimationRunsUntilStop()
         {
-            using (MainForm form = MainFormTests.Build(new List<TimeSeries>()))
+            using (MainForm form = TestData.Build(new List<TimeSeries>()))
             {
                 ToolPanel tools = TestData.FindAll<ToolPanel>(form).Single();
                 ComboBox dates = TestData.Field<ComboBox>(tools, "dateSelectionBox");
@@ -123,7 +123,7 @@ namespace JALTAVIK.Tests
         [Fact]
         public void InfoPictureOpensTheAboutWindowAndAClickClosesIt()
         {
-            using (MainForm form = MainFormTests.Build(new List<TimeSeries>()))
+            using (MainForm form = TestData.Build(new List<TimeSeries>()))
             {
                 ToolPanel tools = TestData.FindAll<ToolPanel>(form).Single();
                 TestData.Call(TestData.Field<PictureBox>(tools, "infoBox"), "OnClick", EventArgs.Empty);
@@ -139,7 +139,7 @@ namespace JALTAVIK.Tests
         [Fact]
         public void LoadNewDataRebuildsTheViewsAndDates()
         {
-            using (MainForm form = MainFormTests.Build(new List<TimeSeries>()))
+            using (MainForm form = TestData.Build(new List<TimeSeries>()))
             {
                 List<TimeSeries> series = new List<TimeSeries>();
                 List<Progress> progress = new List<Progress>();

@@ -9,23 +9,11 @@ namespace JALTAVIK.Tests
 {
     public class MainFormTests
     {
-        /// <summary>
-        /// Loads the test files and builds the main window from them, as Program.Main does.
-        /// </summary>
-        internal static MainForm Build(List<TimeSeries> series)
-        {
-            List<Progress> progress = new List<Progress>();
-            TestData.LoadTwoStageFiles(series, progress);
-            MainForm form = new MainForm(series, progress[0]);
-            form.Show();
-            return form;
-        }
-
         [Fact]
         public void MainWindowShowsStageDemDepthAndDaysSinceDry()
         {
             List<TimeSeries> series = new List<TimeSeries>();
-            using (MainForm form = Build(series))
+            using (MainForm form = TestData.Build(series))
             {
                 List<string> names = TestData.FindAll<KView>(form).Select(v => v.Name).ToList();
                 Assert.Equal(new[] { "stage", "dem", "depth", "days since dry" }, names);
@@ -74,7 +62,7 @@ namespace JALTAVIK.Tests
         [Fact]
         public void LegendButtonShowsTheViewsColoursInRows()
         {
-            using (MainForm form = Build(new List<TimeSeries>()))
+            using (MainForm form = TestData.Build(new List<TimeSeries>()))
             {
                 KView view = TestData.FindAll<KView>(form).First(v => v.Name == "depth");
                 TestData.Call(view, "showLegend_Click", null, EventArgs.Empty);

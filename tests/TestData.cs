@@ -101,6 +101,18 @@ namespace JALTAVIK.Tests
                 WriteStage(folder, "a.nc", Days(1, 3)), WriteStage(folder, "b.nc", Days(4, 2)));
         }
 
+        /// <summary>
+        /// Loads those files and builds the main window from them, as Program.Main does.
+        /// </summary>
+        public static MainForm Build(List<TimeSeries> series)
+        {
+            List<Progress> progress = new List<Progress>();
+            LoadTwoStageFiles(series, progress);
+            MainForm form = new MainForm(series, progress[0]);
+            form.Show();
+            return form;
+        }
+
         public static List<T> FindAll<T>(Control root) where T : Control
         {
             List<T> found = new List<T>();
