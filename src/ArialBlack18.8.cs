@@ -540,7 +540,7 @@ i[19, 5, 42]=(byte)255;
 i[0, 6, 42]=(byte)211;
 i[1, 6, 42]=(byte)24;
 i[5, 6, 42]=(byte)24;
-i[6, 6, 42]=(byte)190;
+i[6, 6, 42]=(byte)187;
 i[7, 6, 42]=(byte)38;
 i[12, 6, 42]=(byte)24;
 i[13, 6, 42]=(byte)211;
@@ -594,7 +594,7 @@ i[1, 11, 42]=(byte)24;
 // From row 11 the middle shape grows by one column per row, from columns 7 to 9 here to columns 5
 // to 12 at row 17. The right block shrinks toward column 19 at the same time.
 i[7, 11, 42]=(byte)24;
-i[8, 11, 42]=(byte)200;
+i[8, 11, 42]=(byte)211;
 i[9, 11, 42]=(byte)76;
 i[14, 11, 42]=(byte)38;
 i[15, 11, 42]=(byte)233;

@@ -56,8 +56,8 @@ namespace JALTAVIK
             double rangeStep = range / numColors;
 
             // colors.Length must be at least 1; with exactly 1 the array is empty and the
-            // limits[0] writes below throw.
-            this.limits = new double[numColors-1];
+            // limits[0] writes below throw. Discrete schemes hold one value per colour.
+            this.limits = new double[type == CS_TYPE.Discrete ? numColors : numColors-1];
             if (type == CS_TYPE.Continuous)
             {
                 this.limits[0] = min + rangeStep;
@@ -72,6 +72,15 @@ namespace JALTAVIK
                 for (int i = 1; i < this.limits.Length; i++)
                 {
                     this.limits[i] = (int)(this.limits[i - 1] + rangeStep);
+                }
+            }
+            else if (type == CS_TYPE.Discrete)
+            {
+                // The values run from min to max in equal steps, e.g. 1 to 3 with 3 colours
+                // gives 1, 2, 3.
+                for (int i = 0; i < this.limits.Length; i++)
+                {
+                    this.limits[i] = min + i * range / Math.Max(numColors - 1, 1);
                 }
             }
         }
@@ -219,7 +228,12 @@ namespace JALTAVIK
                     }
                 }
                 String text;
-                if (type == CS_TYPE.Continuous)
+                if (limits.Length == 0)
+                {
+                    // A single colour with no limits, such as the mask, has no range to show.
+                    text = "";
+                }
+                else if (type == CS_TYPE.Continuous)
                 {
                     // First band is open below, last (index limits.Length) is open above; needs
                     // colors.Length == limits.Length + 1 or limits[i] goes out of range.
@@ -353,7 +367,9 @@ namespace JALTAVIK
             }
             else
             {
-                return value.ToString("f0");
+                // Continuous bands are often fractions of a unit, such as depth from 0 to 2, so
+                // those keep two decimals.
+                return (int)value == value ? value.ToString() : value.ToString("f2");
             }
         }
     }

@@ -30,7 +30,10 @@ namespace JALTAVIK
         {
             GraphicsPath gp = new GraphicsPath();
             addCrosshairs(gp);
+            Region old = Region;
             Region = new Region(gp);
+            gp.Dispose();
+            if (old != null) old.Dispose();
         }
 
         public void changeSize(SIZE_CHANGE change)
@@ -81,7 +84,9 @@ namespace JALTAVIK
                 array[CENTER - 1, i + 11] = array[CENTER + 1, i + 11] = RGBPixel.white;
                 array[i + 11, CENTER - 1] = array[i + 11, CENTER + 1] = RGBPixel.white;
             }
+            Image old = Image;
             Image = ArrayToImage.convert(array);
+            if (old != null) old.Dispose();
         }
 
         public void setPosition(KPoint p)

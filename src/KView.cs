@@ -45,8 +45,12 @@ namespace JALTAVIK
 			statsCalculated = false;
 			
 			// The maps must be loaded before initializeView, because the view reads Name to build
-			// the name label.
-			readFromASCII (folderOrFile);
+			// the name label. A file is a series saved by toBinaryFile; a folder holds grids.
+			if (File.Exists (folderOrFile)) {
+				readFromBinary (folderOrFile);
+			} else {
+				readFromASCII (folderOrFile);
+			}
 			initializeView ();
 		}
 		
@@ -73,6 +77,7 @@ namespace JALTAVIK
 				GeoMap map = new GeoMap (br);
 				addMap (map, map.Date);
 			}
+			br.Close ();
 		}
 		private void readFromASCII (string folder)
 		{

@@ -46,9 +46,8 @@ namespace JALTAVIK {
             for (int j = 0; j / yk < nativeHeight + 1; j++) {
                for (int i = 0; i / xk < nativeWidth; i++) {
                   getXY(x0, y0, i, j, direction, out x, out y);
-                  // Pixels outside the picture are skipped. Row and column 0 are also skipped
-                  // because the bounds check is strict (> 0).
-                  if (x > 0 && y > 0 && x < picture.GetLength(0) && y < picture.GetLength(1)) {
+                  // Pixels outside the picture are skipped.
+                  if (x >= 0 && y >= 0 && x < picture.GetLength(0) && y < picture.GetLength(1)) {
                      byte b = interpolateArrayValue(i / xk, j / yk, asciiCode - ASCII_OFFSET, nativeWidth, nativeHeight);
                      if (inverted) {
                         b = (byte)(255 - b);
@@ -70,7 +69,7 @@ namespace JALTAVIK {
          for (int j = 0; j / yk < nativeHeight + 1; j++) {
             for (int i = 0; i / xk < nativeWidth; i++) {
                getXY(x0, y0, i, j, direction, out x, out y);
-               if (x > 0 && y > 0 && x < picture.GetLength(0) && y < picture.GetLength(1)) {
+               if (x >= 0 && y >= 0 && x < picture.GetLength(0) && y < picture.GetLength(1)) {
                   byte b = interpolateArrayValue(i / xk, j / yk, asciiCode - ASCII_OFFSET, nativeWidth, nativeHeight);
                   if (inverted) {
                      b = (byte)(255 - b);
@@ -211,6 +210,9 @@ namespace JALTAVIK {
          // without tall or low letters get the same vertical scale.
          if (normalize) { //i.e., we want uniform letters, so findWordWidth is master, calling findScaleFactors with a char known to be 1 tall
             findScaleFactors(text + 'p', height, width, out xk, out yk);
+            // The 'p' sets the height alone; a requested width is shared by the text's own letters.
+            double textYk;
+            if (width > 0) findScaleFactors(text, height, width, out xk, out textYk);
          }
          else {
             findScaleFactors(text, height, width, out xk, out yk);

@@ -87,6 +87,8 @@ namespace JALTAVIK
             folderImage = new Bitmap((int)(BROWSE_BUTTON_SIDE * scale), (int)(BROWSE_BUTTON_SIDE * scale));
             Graphics g = Graphics.FromImage(folderImage);
             g.DrawImage(folderImageLarge, 0, 0, folderImage.Width, folderImage.Height);
+            g.Dispose();
+            folderImageLarge.Dispose();
             
             // create DEM load line
             demPathLabel = new Label();
@@ -239,6 +241,7 @@ namespace JALTAVIK
             {
                 stagePaths[num].Text = ofd.FileName;
             }
+            ofd.Dispose();
         }
 
 
@@ -282,6 +285,7 @@ namespace JALTAVIK
             {
                 demPath.Text = ofd.FileName;
             }
+            ofd.Dispose();
         }
 
 

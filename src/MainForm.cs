@@ -180,9 +180,11 @@ namespace JALTAVIK {
 
         internal void LoadNewData(List<TimeSeries> series, Progress p) {
             #region start from scratch
-            // Removes every control so the form can be rebuilt from the new series.
+            // Removes and releases every control so the form can be rebuilt from the new series.
             while (this.Controls.Count > 0) {
+                Control old = this.Controls[0];
                 this.Controls.RemoveAt(0);
+                old.Dispose();
             }
             #endregion
 

@@ -269,7 +269,9 @@ namespace JALTAVIK
                 pic[pic.GetLength(0) - 1, y] = RGBPixel.black;
             }
 
+            Image old = Image;
             Image = ArrayToImage.convert(pic);
+            if (old != null) old.Dispose();
 
 
             base.Refresh();

@@ -120,7 +120,7 @@ namespace JALTAVIK {
         public static RGBPixel orange   = new RGBPixel(  0, 127, 255);
         public static RGBPixel dkOrange = new RGBPixel(  0,  60, 255);
 
-        public static RGBPixel ltYellow = new RGBPixel(  0, 100,  100);
+        public static RGBPixel ltYellow = new RGBPixel(150, 255, 255);
         public static RGBPixel yellow   = new RGBPixel(  0, 255, 255);
         public static RGBPixel dkYellow = new RGBPixel(  0, 217, 217);
 

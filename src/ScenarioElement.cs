@@ -306,16 +306,15 @@ namespace JALTAVIK {
         }
 
         /// <summary>
-        /// Casts every child to KView; this holds because label is never added... only while the
-        /// first view found with an area returns before any label is reached.
+        /// Asks the views in turn, so the name label among the children is never reached.
         /// </summary>
         public DBounds GetSelectedArea() {
             if (elemType == ELEMTYPE.INFO) {
                 return null;
             }
             DBounds db = null;
-            for (int i = 0; i < this.Controls.Count; i++) {
-                db = ((KView)this.Controls[i]).GetSelectedArea();
+            for (int i = 0; i < views.Count; i++) {
+                db = views[i].GetSelectedArea();
                 if (db != null) {
                     return db;
                 }

@@ -162,9 +162,11 @@ namespace JALTAVIK {
                 result = loadingForm.ShowDialog();
 
                 if (result != DialogResult.OK) {
+                    loadingForm.Dispose();
                     return;
                 }
             }
+            loadingForm.Dispose();
             mainForm.LoadNewData(series, progress[0]);
         }
 
