@@ -19,6 +19,8 @@ namespace JALTAVIK
 			try {
 				StreamWriter sw = new StreamWriter (outputPath + "\\biomass_" + alternative + ".txt");
 				StreamWriter sw2 = new StreamWriter (outputPath + "\\SI_" + alternative + ".txt");
+				sw.Close ();
+				sw2.Close ();
 			} catch {
 				throw new ArgumentException ("output path not valid");
 			}

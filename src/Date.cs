@@ -115,7 +115,7 @@ namespace JALTAVIK {
         }
 
         public override bool Equals(object compare) {
-            if (!compare.GetType().Equals(this.GetType())) {
+            if (compare == null || !compare.GetType().Equals(this.GetType())) {
                 return false;
             }
 

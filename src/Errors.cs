@@ -13,7 +13,10 @@ namespace JALTAVIK {
             StreamWriter log = new FileInfo(LOG_FILE).AppendText();
             log.Write(DateTime.Now);
             log.Write("," + e);
-            log.WriteLine("," + e.Data);
+            foreach (System.Collections.DictionaryEntry entry in e.Data) {
+                log.Write("," + entry.Key + "=" + entry.Value);
+            }
+            log.WriteLine();
             log.WriteLine();
             log.Flush();
             log.Close();

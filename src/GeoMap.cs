@@ -64,8 +64,8 @@ namespace JALTAVIK
         }
 
         /// <summary>
-        /// Throws if the file carries no usable georeference; the NetCDF handle opened here is not
-        /// closed in this constructor.
+        /// Throws if the file carries no usable georeference; the NetCDF handle opened here is
+        /// closed once the grid and its georeference are read.
         /// </summary>
         public GeoMap(string netCdfFile, string variableName)
         {
@@ -74,6 +74,7 @@ namespace JALTAVIK
             NetCDF.nc_open(netCdfFile, NetCDF.cmode.NC_NOWRITE, out ncid);
             float[,] temp = NetCDF.readVariable2D(ncid, variableName);
             mapInfo = NetCDF.getMapInfo(ncid);
+            NetCDF.nc_close(ncid);
             date = Date.NOT_A_DATE;
             if (mapInfo == null)
             {
@@ -124,11 +125,18 @@ namespace JALTAVIK
             mapInfo = GetMapInfo(fileReader, out ncols, out nrows, out noDataValue);
 
             float[,] temp = new float[ncols, nrows];
+            for (int y = 0; y < nrows; y++)
+            {
+                for (int x = 0; x < ncols; x++)
+                {
+                    temp[x, y] = float.NaN;
+                }
+            }
 
             char[] whiteSpaceChars = { ' ' };
 
-            // Parse errors and short rows end reading silently, so any cells not yet read keep the
-            // default value 0.
+            // Parse errors and short rows end reading silently, so any cells not yet read stay
+            // missing (NaN).
             try
             {
                 string[] strings;
@@ -353,8 +361,8 @@ namespace JALTAVIK
         }
 
         /// <summary>
-        /// Writes mask.asc in the folder: 1 where any map sharing the first map's georeference has
-        /// a value other than 0, NaN elsewhere. Unreadable files are skipped.
+        /// Writes mask.asc in the folder: 1 where any map sharing the first map's georeference and
+        /// size has a value other than 0, NaN elsewhere. Unreadable files are skipped.
         /// </summary>
         public static void findMask(string folder)
         {
@@ -380,7 +388,8 @@ namespace JALTAVIK
             }
             for (int i = 0; i < list.Count; i++)
             {
-                if (list[i].MapInfo.Equals(list[0].MapInfo))
+                if (list[i].MapInfo.Equals(list[0].MapInfo) &&
+                    list[i].NCols == list[0].NCols && list[i].NRows == list[0].NRows)
                 {
                     for (int y = 0; y < list[i].NRows; y++)
                     {

@@ -31,7 +31,7 @@ namespace JALTAVIK
         /// </summary>
         public override bool Equals(object obj)
         {
-            if (!obj.GetType().Equals(GetType()))
+            if (obj == null || !obj.GetType().Equals(GetType()))
             {
                 return false;
             }
@@ -57,11 +57,11 @@ namespace JALTAVIK
         }
 
         /// <summary>
-        /// Uses the reference hash, so equal instances may hash differently.
+        /// Built from the same three values that Equals compares, so equal instances hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Xcorner.GetHashCode() ^ Ycorner.GetHashCode() ^ CellSize.GetHashCode();
         }
 
 		public double Xcorner

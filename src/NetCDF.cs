@@ -85,8 +85,15 @@ namespace JALTAVIK {
 		// dimensions
 		[DllImport("netcdf.dll")]
 		private static extern int nc_def_dim (int ncid, string name, int length, out int id);
-		[DllImport("netcdf.dll")]
-		private static extern int nc_inq_dimlen (int ncid, int dimid, out int dimLength);
+		// The library writes a size_t, which is 8 bytes on 64-bit systems.
+		[DllImport("netcdf.dll", EntryPoint="nc_inq_dimlen")]
+		private static extern int nc_inq_dimlen_ptr (int ncid, int dimid, out IntPtr dimLength);
+		private static int nc_inq_dimlen (int ncid, int dimid, out int dimLength) {
+			IntPtr length;
+			int status = nc_inq_dimlen_ptr(ncid, dimid, out length);
+			dimLength = (int)length;
+			return status;
+		}
 		[DllImport("netcdf.dll")]
 		private static extern int nc_rename_dim (int ncid, int dimid, string name);
 		// attributes
@@ -145,7 +152,10 @@ namespace JALTAVIK {
 			int ncid;
 			// The file must already exist, because NC_WRITE opens it for update and does not
 			// create it.
-			nc_open(fileName, NetCDF.cmode.NC_WRITE, out ncid);
+			int status = nc_open(fileName, NetCDF.cmode.NC_WRITE, out ncid);
+			if (status != 0) {
+				throw new Exception("unable to open " + fileName + ": " + nc_strerror(status));
+			}
 		
 			// check map info, number of columns, number of rows
 			MapInfo info = series[0].MapInfo;
@@ -155,6 +165,7 @@ namespace JALTAVIK {
 			// Their map info and grid size must therefore match those of the first series.
 			for (int i=1; i<series.Count; i++) {
 				if (!series[i].MapInfo.Equals(info) || series[i].NCols != numCols || series[i].NRows != numRows) {
+					nc_close(ncid);
 					throw new Exception("map info of series " + i + " does not match");
 				}
 			}
@@ -350,9 +361,16 @@ namespace JALTAVIK {
 					// get data array
 					float[] data = new float[numElements];
 					nc_get_var_float(ncid,varID,data);
-					// get MapInfo and Dates
-					MapInfo info = NetCDF.getMapInfo(ncid);
-					List<Date> dates = NetCDF.getDates(ncid);
+					// get MapInfo and Dates; the file is closed if either is missing
+					MapInfo info;
+					List<Date> dates;
+					try {
+						info = NetCDF.getMapInfo(ncid);
+						dates = NetCDF.getDates(ncid);
+					} catch {
+						nc_close(ncid);
+						throw;
+					}
 					// should we use this variable?. check for 3 dimensions
 					if (numDims == 3) {
 						// dimSizes[2] is the x length and dimSizes[1] the y length, because the
@@ -741,7 +759,9 @@ namespace JALTAVIK {
 		public static float[,,] readVariable3D (int ncid, string name) {
 			// variable id
 			int varID;
-			nc_inq_varid(ncid, name, out varID);
+			if (nc_inq_varid(ncid, name, out varID) != 0) {
+				throw new System.ArgumentException("unable to find variable " + name);
+			}
 			
 			// number of dimensions
 			int numDims;
@@ -780,7 +800,9 @@ namespace JALTAVIK {
 		public static float[,] readVariable2D (int ncid, string name) {
 			// variable id
 			int varID;
-			nc_inq_varid(ncid, name, out varID);
+			if (nc_inq_varid(ncid, name, out varID) != 0) {
+				throw new System.ArgumentException("unable to find variable " + name);
+			}
 			
 			// number of dimensions
 			int numDims;

@@ -75,6 +75,7 @@ namespace JALTAVIK
                     j++;
                 }
             }
+            r.Close();
 
             System.Windows.Forms.MessageBox.Show(tmp);
             Bitmap toOut = new Bitmap(148, 98, PixelFormat.Format24bppRgb);
@@ -112,7 +113,7 @@ namespace JALTAVIK
         public static System.Drawing.Image writeFiles(String fileName)
         {
             MapInfo mapinfo = new MapInfo(-156.0874965, 18.8708902, .008333);
-            FileInfo file = new FileInfo("d:\\sics\\depths.base");
+            FileInfo file = new FileInfo(fileName);
             String path = "d:\\GEER\\base\\SICS\\depth\\";
             StreamReader r = file.OpenText();
 
@@ -185,13 +186,14 @@ namespace JALTAVIK
                     j++;
                 }
             }
+            r.Close();
             // The last block has no following "/" line, so it is saved here after the loop.
             tmpMap = new GeoMap(values, mapinfo,null);
             if (!Directory.Exists(path + old.Year))
             {
                 Directory.CreateDirectory(path + old.Year);
             }
-            tmpMap.ToFileASCII(path + old.Year + "\\" + old.ToString() + ".amp");
+            tmpMap.ToFileASCII(path + old.Year + "\\" + old.ToString() + ".dep");
             Bitmap toOut = new Bitmap(148, 98, PixelFormat.Format24bppRgb);
             int width = 148; int height = 98;
             int blue; int green; int red;

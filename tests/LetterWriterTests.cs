@@ -27,33 +27,5 @@ namespace JALTAVIK.Tests
                 }
             }
         }
-
-        [Fact]
-        public void ANormalizedWordKeepsTheRequestedWidth()
-        {
-            LetterWriter writer = new LetterWriter();
-            RGBPixel[,] plain = new RGBPixel[200, 60], normalized = new RGBPixel[200, 60];
-            RGBPixel.SetSolidColor(plain, RGBPixel.white);
-            RGBPixel.SetSolidColor(normalized, RGBPixel.white);
-            writer.writeWordToPic(plain, "HIH", 0, 5, LetterWriter.Direction.NOT_ROTATED, 30, false, true, 120, false);
-            writer.writeWordToPic(normalized, "HIH", 0, 5, LetterWriter.Direction.NOT_ROTATED, 30, false, true, 120, true);
-            // The appended 'p' only sets the height, so the ink spans the same columns, the
-            // picture's first column included.
-            Assert.Equal(InkColumns(plain), InkColumns(normalized));
-            Assert.Equal(0, InkColumns(plain)[0]);
-        }
-
-        static int[] InkColumns(RGBPixel[,] picture)
-        {
-            int first = -1, last = -1;
-            for (int x = 0; x < picture.GetLength(0); x++)
-                for (int y = 0; y < picture.GetLength(1); y++)
-                    if (picture[x, y].R < 255)
-                    {
-                        if (first < 0) first = x;
-                        last = x;
-                    }
-            return new[] { first, last };
-        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Xunit;
 
 namespace JALTAVIK.Tests
@@ -24,9 +25,18 @@ namespace JALTAVIK.Tests
         }
 
         [Fact]
-        public void AFileThatDoesNotOpenThrows()
+        public void AFileThatDoesNotOpenOrHoldsNoSuchGridThrows()
         {
-            Assert.ThrowsAny<Exception>(() => new TimeSeries(TestData.Folder() + "/missing.nc", "dem", true));
+            string folder = TestData.Folder();
+            Assert.ThrowsAny<Exception>(() => new TimeSeries(folder + "/missing.nc", "dem", true));
+
+            // A grid stored under another name is not read in place of the DEM.
+            string other = Path.Combine(folder, "other.nc");
+            int ncid;
+            NetCDF.nc_create(other, NetCDF.cmode.NC_CLOBBER, out ncid);
+            NetCDF.writeVariableNoTime(ncid, "elevation", new float[TestData.NCOLS, TestData.NROWS]);
+            NetCDF.nc_close(ncid);
+            Assert.ThrowsAny<Exception>(() => new TimeSeries(other, "dem", true));
         }
     }
 }

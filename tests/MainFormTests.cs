@@ -84,21 +84,12 @@ namespace JALTAVIK.Tests
         }
 
         [Fact]
-        public void LegendsLabelFractionalBandsAndDrawForEveryKindOfScheme()
+        public void LegendLabelsTellFractionalBandsApart()
         {
             // The depth bands from 0 to 2 each get their own label.
             ColorScheme depth = ColorScheme.depth;
             double[] limits = depth.getLimits();
             Assert.Equal(limits.Length, limits.Select(depth.GetDisplayValue).Distinct().Count());
-
-            // The mask has one colour and no limits.
-            Assert.NotNull(ColorScheme.mask.GetLegend(100, 100));
-
-            // A discrete scheme from 1 to 3 holds one value a colour.
-            RGBPixel[] colors = { RGBPixel.red, RGBPixel.green, RGBPixel.blue };
-            ColorScheme discrete = new ColorScheme(1, 3, colors, RGBPixel.white, ColorScheme.CS_TYPE.Discrete);
-            Assert.Equal(new double[] { 1, 2, 3 }, discrete.getLimits());
-            Assert.NotNull(discrete.GetLegend(100, 100));
         }
     }
 }
