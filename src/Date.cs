@@ -357,17 +357,17 @@ namespace JALTAVIK {
                 fileName = pathFolders[pathFolders.Length - 1];
             }
             fileName = fileName.Split(period)[0];
-            string[] dateClients = fileName.Split(underscore);
+            string[] dateParts = fileName.Split(underscore);
             int year, month, day;
             try {
-                year = int.Parse(dateClients[0]);
-                month = int.Parse(dateClients[1]);
-                if (dateClients.Length == 2) {
+                year = int.Parse(dateParts[0]);
+                month = int.Parse(dateParts[1]);
+                if (dateParts.Length == 2) {
                     return new Date(year, month);
                 }
                 // An invalid day or month in the three-part form throws from the constructor
                 // rather than returning null.
-                day = int.Parse(dateClients[2]);
+                day = int.Parse(dateParts[2]);
             } catch {
                 return null;
             }

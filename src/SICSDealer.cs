@@ -23,7 +23,7 @@ namespace JALTAVIK
             StreamReader r = file.OpenText();
 
             int i; int j;
-            int dayCounter = 0;
+            int field = 0;
             float[,] values = new float[148, 98];
             for (j = 0; j < 98; j++)
             {
@@ -51,11 +51,10 @@ namespace JALTAVIK
                 else
                 {
                     arr = tmp.Split(' ');
-                    dayCounter = 0;
                     i = 0;
-                    for (dayCounter = 0; dayCounter < arr.Length; dayCounter++)
+                    for (field = 0; field < arr.Length; field++)
                     {
-                        val = arr[dayCounter];
+                        val = arr[field];
                         // Split on a single space leaves empty entries for repeated spaces; they
                         // are skipped so i counts only numbers.
                         if (val.Equals("") || val.Equals(" "))
@@ -118,7 +117,7 @@ namespace JALTAVIK
             StreamReader r = file.OpenText();
 
             int i; int j;
-            int dayCounter = 0;
+            int field = 0;
             Date old = new Date(1, 1, 1);
             Date lastDate = new Date(1, 1, 1);
             GeoMap tmpMap;
@@ -169,11 +168,10 @@ namespace JALTAVIK
                 else
                 {
                     arr = tmp.Split(' ');
-                    dayCounter = 0;
                     i = 0;
-                    for (dayCounter = 0; dayCounter < arr.Length; dayCounter++)
+                    for (field = 0; field < arr.Length; field++)
                     {
-                        val = arr[dayCounter];
+                        val = arr[field];
                         if (val.Equals("") || val.Equals(" "))
                         {
                             continue;

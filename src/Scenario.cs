@@ -179,9 +179,9 @@ namespace JALTAVIK
         private string getFileRoot(string fileName)
         {
             // Splits at the first dot, so "a.b.nc" gives "a".
-            char[] sdf = { '.' };
+            char[] period = { '.' };
 
-            return fileName.Split(sdf)[0];
+            return fileName.Split(period)[0];
         }
 
 

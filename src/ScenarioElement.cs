@@ -35,12 +35,12 @@ namespace JALTAVIK {
             // The folder name is split on '_': two parts make a single view, otherwise the third
             // part must be "info" or "sub"; the name is the second part up to the first '.'.
             string[] subPath = folderPath.Split(slash);
-            string[] folderName1 = subPath[subPath.Length - 1].Split(underscore);
+            string[] folderNameParts = subPath[subPath.Length - 1].Split(underscore);
             KView kv;
             views = new List<KView>();
             this.aspectRatio = aspectRatio;
-            this.Name = folderName1[1].Split(period)[0];
-            if (folderName1.Length == 2) {
+            this.Name = folderNameParts[1].Split(period)[0];
+            if (folderNameParts.Length == 2) {
                 elemType = ELEMTYPE.SINGLE;
                 kv = new KView(folderPath);
                 this.Controls.Add(kv);
@@ -50,7 +50,7 @@ namespace JALTAVIK {
                 nameLabelOn = true;
             } else {
                 // Any other third part throws, so a badly named folder fails construction.
-                elemType = Parse(folderName1[2]);
+                elemType = Parse(folderNameParts[2]);
                 if (elemType == ELEMTYPE.INFO) {
                     infoBox = new KInfoBox(folderPath);
                     this.Controls.Add(infoBox);

@@ -33,7 +33,7 @@ namespace JALTAVIK
             s.BackColor = PANEL_COLOR;
             this.Controls.Add(s);
             s.SetWidth(this.ClientSize.Width);
-            s.SelectedPointChanged += new EventHandler(ks_SelectedPointChanged);
+            s.SelectedPointChanged += new EventHandler(scenario_SelectedPointChanged);
             scenarios.Add(s);
             // Schemes are rebuilt over every scenario, since adding one can change the shared min
             // and max.
@@ -49,7 +49,7 @@ namespace JALTAVIK
                 s.BackColor = PANEL_COLOR;
                 this.Controls.Add(s);
                 s.SetWidth(this.ClientSize.Width);
-                s.SelectedPointChanged += new EventHandler(ks_SelectedPointChanged);
+                s.SelectedPointChanged += new EventHandler(scenario_SelectedPointChanged);
                 scenarios.Add(s);
                 System.Threading.Thread.Sleep(0);
             }
@@ -65,17 +65,14 @@ namespace JALTAVIK
         {
             List<String> viewNames = ViewNames;
 
-            RGBPixel vDkTurq = RGBPixel.vDkTurquoise;
-            RGBPixel ltTurq = RGBPixel.ltTurquoise;
-
             ColorScheme cs;
 
-            RGBPixel[] cd = new RGBPixel[]{
+            RGBPixel[] rangeColors = new RGBPixel[]{
                 RGBPixel.vDkRed, RGBPixel.dkRed, RGBPixel.dkOrange, RGBPixel.orange, RGBPixel.ltOrange, RGBPixel.yellow, RGBPixel.ltGreen, RGBPixel.green, RGBPixel.blue, RGBPixel.purple, RGBPixel.dkPurple};
-            RGBPixel[] cd2 = new RGBPixel[]{
+            RGBPixel[] distinctColors = new RGBPixel[]{
                 RGBPixel.red, RGBPixel.orange, RGBPixel.yellow, RGBPixel.green, RGBPixel.blue, RGBPixel.purple, RGBPixel.dkRed, RGBPixel.dkOrange,RGBPixel.dkYellow, RGBPixel.dkGreen, RGBPixel.dkBlue, RGBPixel.dkPurple, 
                 RGBPixel.ltRed, RGBPixel.ltOrange, RGBPixel.ltYellow, RGBPixel.ltGreen, RGBPixel.ltBlue, RGBPixel.ltPurple, RGBPixel.grey, RGBPixel.turquoise};
-            int discretes = cd2.Length;
+            int discretes = distinctColors.Length;
             for (int j = 0; j < viewNames.Count; j++)
             {
                 double min, max;
@@ -86,11 +83,11 @@ namespace JALTAVIK
                 Console.WriteLine(viewNames[j] + " -- min: " + min + ", max: " + max);
                 if (viewNames[j].ToLower().Contains("depth"))
                 {
-                    cs = new ColorScheme(min, max, cd, RGBPixel.white,ColorScheme.CS_TYPE.Continuous);
+                    cs = new ColorScheme(min, max, rangeColors, RGBPixel.white,ColorScheme.CS_TYPE.Continuous);
                 }
                 else if (viewNames[j].ToLower().Contains("salinity"))
                 {
-                    cs = new ColorScheme(10, min, max, ltTurq, vDkTurq, RGBPixel.white);
+                    cs = new ColorScheme(10, min, max, RGBPixel.ltTurquoise, RGBPixel.vDkTurquoise, RGBPixel.white);
                 }
                 else if (viewNames[j].ToLower().Contains("hsi"))
                 {
@@ -100,25 +97,25 @@ namespace JALTAVIK
                 {
                     // Sorted unique values become the limits, each with its own colour; the
                     // palette repeats past 20.
-                    double[] colors = new double[uniqueValues.Count];
-                    for (int i = 0; i < colors.Length; i++)
+                    double[] limits = new double[uniqueValues.Count];
+                    for (int i = 0; i < limits.Length; i++)
                     {
-                        colors[i] = uniqueValues[i];
+                        limits[i] = uniqueValues[i];
                     }
-                    RGBPixel[] cd3 = new RGBPixel[colors.Length];
-                    for (int i = 0; i < cd3.Length; i++)
+                    RGBPixel[] valueColors = new RGBPixel[limits.Length];
+                    for (int i = 0; i < valueColors.Length; i++)
                     {
-                        cd3[i] = cd2[i % cd2.Length];
+                        valueColors[i] = distinctColors[i % distinctColors.Length];
                     }
-                    cs = new ColorScheme(colors, cd3, RGBPixel.white, ColorScheme.CS_TYPE.Discrete);
+                    cs = new ColorScheme(limits, valueColors, RGBPixel.white, ColorScheme.CS_TYPE.Discrete);
                 }
                 else if (AreAllIntegers(uniqueValues))
                 {
-                    cs = new ColorScheme(min, max, cd2, RGBPixel.white, ColorScheme.CS_TYPE.Integer);
+                    cs = new ColorScheme(min, max, distinctColors, RGBPixel.white, ColorScheme.CS_TYPE.Integer);
                 }
                 else
                 {
-                    cs = new ColorScheme(min, max, cd, RGBPixel.white,ColorScheme.CS_TYPE.Continuous);
+                    cs = new ColorScheme(min, max, rangeColors, RGBPixel.white,ColorScheme.CS_TYPE.Continuous);
                 }
                 for (int i = 0; i < scenarios.Count; i++)
                 {
@@ -349,7 +346,7 @@ namespace JALTAVIK
 
         public event EventHandler SelectedPointChanged;
 
-        private void ks_SelectedPointChanged(object sender, EventArgs e)
+        private void scenario_SelectedPointChanged(object sender, EventArgs e)
         {
             if (SelectedPointChanged != null)
             {

@@ -60,16 +60,16 @@ namespace JALTAVIK {
          name = variableName;
          int ncid;
          NetCDF.nc_open(netCdfFile, NetCDF.cmode.NC_NOWRITE, out ncid);
-         float[, ,] array1 = null;
-         float[,] array2 = null;
+         float[, ,] array3d = null;
+         float[,] array2d = null;
          // The variable is tried as 3D (a time series) first. If that read throws, it is read as a
          // single 2D map with no date.
          try {
-            array1 = NetCDF.readVariable3D(ncid, variableName);
+            array3d = NetCDF.readVariable3D(ncid, variableName);
             type = TsType.TRUE_TIME_SERIES;
          }
          catch {
-            array2 = NetCDF.readVariable2D(ncid, variableName);
+            array2d = NetCDF.readVariable2D(ncid, variableName);
             type = TsType.SINGLE_MAP;
          }
 
@@ -77,10 +77,10 @@ namespace JALTAVIK {
          if(type == TsType.TRUE_TIME_SERIES) {
             List<Date> dates = NetCDF.getDates(ncid);
             maps = new List<GeoMap>();
-            int n = array1.GetLength(2);
+            int n = array3d.GetLength(2);
             float[,] arrayIter;
             for(int i=0; i<n; i++) {
-               arrayIter = get2dSlice(array1, i);
+               arrayIter = get2dSlice(array3d, i);
                // Assumes getDates returns at least as many entries as there are slices in the
                // third dimension.
                maps.Add(new GeoMap(arrayIter, mapInfo, dates[i]));
@@ -88,7 +88,7 @@ namespace JALTAVIK {
          }
          else {
             maps = new List<GeoMap>();
-            maps.Add(new GeoMap(array2, mapInfo, Date.NOT_A_DATE));
+            maps.Add(new GeoMap(array2d, mapInfo, Date.NOT_A_DATE));
          }
          // maps[0] exists here because the 2D branch always adds one map. An empty 3D variable
          // would throw at this line before reaching the Count check.
@@ -130,12 +130,8 @@ namespace JALTAVIK {
          List<Date> dates1 = ts1.getDates();
          List<Date> dates2 = ts2.getDates();
          maps = new List<GeoMap>();
-         GeoMap mapIter;
-         Date dateIter;
          for (int i = 0; i < dates1.Count; i++) {
-            dateIter = dates1[i];
-            mapIter = ts1.getMap(dateIter);
-            addMap(mapIter);
+            addMap(ts1.getMap(dates1[i]));
          }
          for (int i = 0; i < dates2.Count; i++) {
             addMap(ts2.getMap(dates2[i]));

@@ -115,10 +115,10 @@ namespace JALTAVIK
         /// </summary>
         public static string extractNameNC(string netCDFFile)
         {
-            char[] delim1 = new char[] { '\\' };
-            char[] delim2 = new char[] { '.' };
-            string[] breakUpNC = netCDFFile.Split(delim1);
-            string[] extractNC = breakUpNC[breakUpNC.Length - 1].Split(delim2);
+            char[] backslash = new char[] { '\\' };
+            char[] period = new char[] { '.' };
+            string[] breakUpNC = netCDFFile.Split(backslash);
+            string[] extractNC = breakUpNC[breakUpNC.Length - 1].Split(period);
             return extractNC[0];
         }
     }
