@@ -174,7 +174,7 @@ namespace JALTAVIK
 				if (legend.Height < showLegend.Top)
 				{
 					legend.Top = showLegend.Top - legend.Height;
-					legend.Left = showLegend.Left;;
+					legend.Left = showLegend.Left;
 				}
 				else
 				{

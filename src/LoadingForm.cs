@@ -24,7 +24,7 @@ namespace JALTAVIK
         private const int LABEL_HEIGHT = 17;
 
         /// <summary>
-        /// Unused by the code shown here.
+        /// Not used.
         /// </summary>
         private const int MESSAGE_WAIT_TIME = 3000;
 
@@ -148,7 +148,7 @@ namespace JALTAVIK
                        
 
             // add self-resizing listener
-            this.Resize += new EventHandler(MainForm_Resize);
+            this.Resize += new EventHandler(LoadingForm_Resize);
 
             // mainly to set the control panel
             LayoutForm();
@@ -263,8 +263,8 @@ namespace JALTAVIK
         {
             // Compares exact runtime types, so subclasses of TextBox or ComboBox do not get the
             // white background.
-            if (control.GetType().Equals((new TextBox()).GetType())
-                || control.GetType().Equals((new ComboBox()).GetType()))
+            if (control.GetType().Equals(typeof(TextBox))
+                || control.GetType().Equals(typeof(ComboBox)))
             {
                 control.BackColor = TEXT_BOX_COLOR;
             }
@@ -394,7 +394,7 @@ namespace JALTAVIK
         /// <summary>
         /// Called when the form is resized
         /// </summary>
-        private void MainForm_Resize(object sender, EventArgs e)
+        private void LoadingForm_Resize(object sender, EventArgs e)
         {
             LayoutForm();
         }
@@ -418,11 +418,8 @@ namespace JALTAVIK
                 hb = (ClientRectangle.Width - width) / 2;
             }
 
-            // the space between the left and right sides of the form
-            int buffer = hb;
-
             // update the control panel's size and location
-            controlPanel.Left = buffer;
+            controlPanel.Left = hb;
             controlPanel.Width = width;
             
             // update the DEM path text label's size and location

@@ -23,8 +23,6 @@ namespace JALTAVIK
             double x1 = bounds.X1;
             double y0 = bounds.Y0;
             double y1 = bounds.Y1;
-            int ncols = map.NCols;
-            int nrows = map.NRows;
             // Image size is the bounds span times zoom; the default bounds of 100 columns at zoom
             // 2 give 200 pixels.
             RGBPixel[,] pic = new RGBPixel[(int)((x1-x0+1)*zoom),(int)((y1-y0+1)*zoom)];
@@ -66,8 +64,6 @@ namespace JALTAVIK
             double x1 = bounds.X1;
             double y0 = bounds.Y0;
             double y1 = bounds.Y1;
-            int ncols = map.NCols;
-            int nrows = map.NRows;
             RGBPixel[,] pic = new RGBPixel[(int)((x1 - x0 + 1) * zoom), (int)((y1 - y0 + 1) * zoom)];
             double d; int tempX, tempY;
             double tX, tY;

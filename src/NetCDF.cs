@@ -56,7 +56,7 @@ namespace JALTAVIK {
 		public static string nc_strerror (int errorCode) {
 			return Marshal.PtrToStringAnsi(nc_strerror_ptr(errorCode));
 		}
-		// file managenet
+		// file management
 		[DllImport("netcdf.dll")]
 		public static extern int nc_create (string path,[MarshalAs(UnmanagedType.I4)] cmode cmode, out int ncid);
 		[DllImport("netcdf.dll")]
@@ -193,7 +193,7 @@ namespace JALTAVIK {
 				int[] dimID = new int[]{dimIDs[i],dimIDs[xDimIndex],dimIDs[yDimIndex]};
 				// Each data variable is laid out (time_i, y, x), which is the order flatten
 				// writes.
-				nc_def_var(ncid, series[i].Name, NetCDF.nc_type.NC_FLOAT, (int)3, dimID, out varIDs[i]);
+				nc_def_var(ncid, series[i].Name, NetCDF.nc_type.NC_FLOAT, 3, dimID, out varIDs[i]);
 			}
 			
 			// variable attributes
@@ -202,8 +202,7 @@ namespace JALTAVIK {
 				// The length passed is the character count and no terminator is stored. This
 				// equals the byte count only for single-byte text.
 				nc_put_att_text(ncid, varIDs[i], "long_name", str.Length, str);
-				// This string is only in PROJCS[\"NAD_1983_UTM_Zone_17N\",GEOGCS[\"GCS_North_American_1983\",DATUM[\"D_North_American_1983\",SPHEROID[\"GRS_1980\",6378137.0,298.257222101]],PRIMEM[\"Greenwich\",0.0],UNIT[\"Degree\",0.0174532925199433]],PROJECTION[\"Transverse_Mercator\"],PARAMETER[\"False_Easting\",500000.0],PARAMETER[\"False_Northing\",0.0],PARAMETER[\"Central_Meridian\",-81.0],PARAMETER[\"Scale_Factor\",0.9996],PARAMETER[\"Latitude_Of_Origin\",0.0],UNIT[\"Meter\",1.0]]
-				// in EDEN NetCDF files
+				// This string is only in EDEN NetCDF files
 				str = "PROJCS[\"NAD_1983_UTM_Zone_17N\",GEOGCS[\"GCS_North_American_1983\",DATUM[\"D_North_American_1983\",SPHEROID[\"GRS_1980\",6378137.0,298.257222101]],PRIMEM[\"Greenwich\",0.0],UNIT[\"Degree\",0.0174532925199433]],PROJECTION[\"Transverse_Mercator\"],PARAMETER[\"False_Easting\",500000.0],PARAMETER[\"False_Northing\",0.0],PARAMETER[\"Central_Meridian\",-81.0],PARAMETER[\"Scale_Factor\",0.9996],PARAMETER[\"Latitude_Of_Origin\",0.0],UNIT[\"Meter\",1.0]]";
 				nc_put_att_text(ncid, varIDs[i], "esri_pe_string", str.Length, str);
 				str = "x y";
@@ -250,9 +249,8 @@ namespace JALTAVIK {
 
 			// y variable
 			int[] yVarDimID = new int[]{dimIDs[xDimIndex]};
-			int[] yVarDimIDs = yVarDimID;
 			int yVarID;
-			nc_def_var(ncid, "y", NetCDF.nc_type.NC_DOUBLE, 1, yVarDimIDs, out yVarID);
+			nc_def_var(ncid, "y", NetCDF.nc_type.NC_DOUBLE, 1, yVarDimID, out yVarID);
 			str = "y coordinate of projection";
 			nc_put_att_text(ncid, yVarID, "long_name", str.Length, str);
 			str = "projection_y_coordinate";
@@ -262,9 +260,8 @@ namespace JALTAVIK {
 
 			// x variable
 			int[] xVarDimID = new int[]{dimIDs[yDimIndex]};
-			int[] xVarDimIDs = xVarDimID;
 			int xVarID;
-			nc_def_var(ncid, "x", NetCDF.nc_type.NC_DOUBLE, 1, xVarDimIDs, out xVarID);
+			nc_def_var(ncid, "x", NetCDF.nc_type.NC_DOUBLE, 1, xVarDimID, out xVarID);
 			str = "x coordinate of projection";
 			nc_put_att_text(ncid, xVarID, "long_name", str.Length, str);
 			str = "projection_x_coordinate";
@@ -274,11 +271,11 @@ namespace JALTAVIK {
 
 			// global attributes
 			str = "CF-1.0";
-			// Varid -1 (NC_GLOBAL) attaches these attributes to the file itself rather than to a
+			// NC_GLOBAL attaches these attributes to the file itself rather than to a
 			// variable.
-			nc_put_att_text(ncid, -1, "Conventions", str.Length, str);
+			nc_put_att_text(ncid, NC_GLOBAL, "Conventions", str.Length, str);
 			str = "JALTAVIK NetCDF writer";
-			nc_put_att_text(ncid, -1, "Source_Software", str.Length, str);
+			nc_put_att_text(ncid, NC_GLOBAL, "Source_Software", str.Length, str);
 
 			// exit define mode
 			nc_enddef(ncid);
@@ -411,12 +408,11 @@ namespace JALTAVIK {
 			
 			// define variable
 			int varID;
-			nc_def_var(ncid, name, NetCDF.nc_type.NC_FLOAT, (int)3, dimID, out varID);
+			nc_def_var(ncid, name, NetCDF.nc_type.NC_FLOAT, 3, dimID, out varID);
 			
 			str = "stage";
 			nc_put_att_text(ncid, varID, "long_name", str.Length, str);
-			// This string is only in PROJCS[\"NAD_1983_UTM_Zone_17N\",GEOGCS[\"GCS_North_American_1983\",DATUM[\"D_North_American_1983\",SPHEROID[\"GRS_1980\",6378137.0,298.257222101]],PRIMEM[\"Greenwich\",0.0],UNIT[\"Degree\",0.0174532925199433]],PROJECTION[\"Transverse_Mercator\"],PARAMETER[\"False_Easting\",500000.0],PARAMETER[\"False_Northing\",0.0],PARAMETER[\"Central_Meridian\",-81.0],PARAMETER[\"Scale_Factor\",0.9996],PARAMETER[\"Latitude_Of_Origin\",0.0],UNIT[\"Meter\",1.0]]
-			// in EDEN NetCDF files
+			// This string is only in EDEN NetCDF files
 			str = "PROJCS[\"NAD_1983_UTM_Zone_17N\",GEOGCS[\"GCS_North_American_1983\",DATUM[\"D_North_American_1983\",SPHEROID[\"GRS_1980\",6378137.0,298.257222101]],PRIMEM[\"Greenwich\",0.0],UNIT[\"Degree\",0.0174532925199433]],PROJECTION[\"Transverse_Mercator\"],PARAMETER[\"False_Easting\",500000.0],PARAMETER[\"False_Northing\",0.0],PARAMETER[\"Central_Meridian\",-81.0],PARAMETER[\"Scale_Factor\",0.9996],PARAMETER[\"Latitude_Of_Origin\",0.0],UNIT[\"Meter\",1.0]]";
 			nc_put_att_text(ncid, varID, "esri_pe_string", str.Length, str);
 			str = "x y";
@@ -427,8 +423,7 @@ namespace JALTAVIK {
 			nc_put_att_text(ncid, varID, "units", str.Length, str);
 
 			// transverse mercator projection
-			int[] dimIDs = new int[1];
-			int[] projMapDim = dimIDs;
+			int[] projMapDim = new int[1];
 			int varid;
 			nc_def_var(ncid, "transverse_mercator", NetCDF.nc_type.NC_INT, 0, projMapDim, out varid);
 			str = "transverse_mercator";
@@ -455,9 +450,8 @@ namespace JALTAVIK {
 
 			// y variable
 			int[] yVarDimID = new int[]{dimID[1]};
-			int[] yVarDimIDs = yVarDimID;
 			int yVarID;
-			nc_def_var(ncid, "y", NetCDF.nc_type.NC_DOUBLE, 1, yVarDimIDs, out yVarID);
+			nc_def_var(ncid, "y", NetCDF.nc_type.NC_DOUBLE, 1, yVarDimID, out yVarID);
 			str = "y coordinate of projection";
 			nc_put_att_text(ncid, yVarID, "long_name", str.Length, str);
 			str = "projection_y_coordinate";
@@ -467,9 +461,8 @@ namespace JALTAVIK {
 
 			// x variable
 			int[] xVarDimID = new int[]{dimID[2]};
-			int[] xVarDimIDs = xVarDimID;
 			int xVarID;
-			nc_def_var(ncid, "x", NetCDF.nc_type.NC_DOUBLE, 1, xVarDimIDs, out xVarID);
+			nc_def_var(ncid, "x", NetCDF.nc_type.NC_DOUBLE, 1, xVarDimID, out xVarID);
 			str = "x coordinate of projection";
 			nc_put_att_text(ncid, xVarID, "long_name", str.Length, str);
 			str = "projection_x_coordinate";
@@ -479,9 +472,9 @@ namespace JALTAVIK {
 
 			// global attributes
 			str = "CF-1.0";
-			nc_put_att_text(ncid, -1, "Conventions", str.Length, str);
+			nc_put_att_text(ncid, NC_GLOBAL, "Conventions", str.Length, str);
 			str = "JALTAVIK NetCDF writer";
-			nc_put_att_text(ncid, -1, "Source_Software", str.Length, str);
+			nc_put_att_text(ncid, NC_GLOBAL, "Source_Software", str.Length, str);
 
 			// exit define mode
 			Console.WriteLine(NetCDF.nc_strerror(nc_enddef(ncid)));
@@ -529,12 +522,11 @@ namespace JALTAVIK {
 			
 			// define variable
 			int varID;
-			nc_def_var(ncid, name, NetCDF.nc_type.NC_FLOAT, (int)2, dimID, out varID);
+			nc_def_var(ncid, name, NetCDF.nc_type.NC_FLOAT, 2, dimID, out varID);
 			
 			str = "Everglades Depth Estimation Network (EDEN) Digital Elevation Model";
 			nc_put_att_text(ncid, varID, "long_name", str.Length, str);
-			// This string is only in PROJCS[\"NAD_1983_UTM_Zone_17N\",GEOGCS[\"GCS_North_American_1983\",DATUM[\"D_North_American_1983\",SPHEROID[\"GRS_1980\",6378137.0,298.257222101]],PRIMEM[\"Greenwich\",0.0],UNIT[\"Degree\",0.0174532925199433]],PROJECTION[\"Transverse_Mercator\"],PARAMETER[\"False_Easting\",500000.0],PARAMETER[\"False_Northing\",0.0],PARAMETER[\"Central_Meridian\",-81.0],PARAMETER[\"Scale_Factor\",0.9996],PARAMETER[\"Latitude_Of_Origin\",0.0],UNIT[\"Meter\",1.0]]
-			// in EDEN NetCDF files
+			// This string is only in EDEN NetCDF files
 			str = "PROJCS[\"NAD_1983_UTM_Zone_17N\",GEOGCS[\"GCS_North_American_1983\",DATUM[\"D_North_American_1983\",SPHEROID[\"GRS_1980\",6378137.0,298.257222101]],PRIMEM[\"Greenwich\",0.0],UNIT[\"Degree\",0.0174532925199433]],PROJECTION[\"Transverse_Mercator\"],PARAMETER[\"False_Easting\",500000.0],PARAMETER[\"False_Northing\",0.0],PARAMETER[\"Central_Meridian\",-81.0],PARAMETER[\"Scale_Factor\",0.9996],PARAMETER[\"Latitude_Of_Origin\",0.0],UNIT[\"Meter\",1.0]]";
 			nc_put_att_text(ncid, varID, "esri_pe_string", str.Length, str);
 			str = "x y";
@@ -545,8 +537,7 @@ namespace JALTAVIK {
 			nc_put_att_text(ncid, varID, "units", str.Length, str);
 
 			// transverse mercator projection
-			int[] dimIDs = new int[1];
-			int[] projMapDim = dimIDs;
+			int[] projMapDim = new int[1];
 			int varid;
 			nc_def_var(ncid, "transverse_mercator", NetCDF.nc_type.NC_INT, 0, projMapDim, out varid);
 			str = "transverse_mercator";
@@ -564,9 +555,8 @@ namespace JALTAVIK {
 
 			// y variable
 			int[] yVarDimID = new int[]{dimID[0]};
-			int[] yVarDimIDs = yVarDimID;
 			int yVarID;
-			nc_def_var(ncid, "y", NetCDF.nc_type.NC_DOUBLE, 1, yVarDimIDs, out yVarID);
+			nc_def_var(ncid, "y", NetCDF.nc_type.NC_DOUBLE, 1, yVarDimID, out yVarID);
 			str = "y coordinate of projection";
 			nc_put_att_text(ncid, yVarID, "long_name", str.Length, str);
 			str = "projection_y_coordinate";
@@ -576,9 +566,8 @@ namespace JALTAVIK {
 
 			// x variable
 			int[] xVarDimID = new int[]{dimID[1]};
-			int[] xVarDimIDs = xVarDimID;
 			int xVarID;
-			nc_def_var(ncid, "x", NetCDF.nc_type.NC_DOUBLE, 1, xVarDimIDs, out xVarID);
+			nc_def_var(ncid, "x", NetCDF.nc_type.NC_DOUBLE, 1, xVarDimID, out xVarID);
 			str = "x coordinate of projection";
 			nc_put_att_text(ncid, xVarID, "long_name", str.Length, str);
 			str = "projection_x_coordinate";
@@ -588,9 +577,9 @@ namespace JALTAVIK {
 
 			// global attributes
 			str = "CF-1.0";
-			nc_put_att_text(ncid, -1, "Conventions", str.Length, str);
+			nc_put_att_text(ncid, NC_GLOBAL, "Conventions", str.Length, str);
 			str = "JALTAVIK NetCDF writer";
-			nc_put_att_text(ncid, -1, "Source_Software", str.Length, str);
+			nc_put_att_text(ncid, NC_GLOBAL, "Source_Software", str.Length, str);
 
 			// exit define mode
 			Console.WriteLine(NetCDF.nc_strerror(nc_enddef(ncid)));

@@ -88,7 +88,6 @@ namespace JALTAVIK {
             animForward.Image = getForwardArrow();
             animStop.Image = getStop();
 
-            animForward.Font = animStop.Font = animBackward.Font = forwardButton.Font;
             animForward.Width = animStop.Width = animBackward.Width = NAV_BUTTON_SIDE;
             animForward.Height = animStop.Height = animBackward.Height = NAV_BUTTON_SIDE;
             controlPanel.Controls.Add(animBackward);
@@ -158,6 +157,9 @@ namespace JALTAVIK {
             DialogResult result = DialogResult.OK;
             LoadingForm loadingForm = new LoadingForm(series, progress);
             loadingForm.StartPosition = FormStartPosition.CenterScreen;
+            // Repeats the loading dialog until it has produced at least two series, since the
+            // rebuild reads series[0] and series[1]. Any result other than OK returns at once and
+            // leaves the current data on screen.
             while (series.Count < 2) {
                 result = loadingForm.ShowDialog();
 
@@ -167,6 +169,7 @@ namespace JALTAVIK {
                 }
             }
             loadingForm.Dispose();
+            // Only the first Progress in the list is passed on to the rebuild.
             mainForm.LoadNewData(series, progress[0]);
         }
 
@@ -521,9 +524,6 @@ namespace JALTAVIK {
                     grid[i + x0 - width / 2, j + y0 - height / 2] = RGBPixel.black;
                 }
             }
-            // Repeats the loading dialog until it has produced at least two series, since the
-            // rebuild reads series[0] and series[1]. Any result other than OK returns at once and
-            // leaves the current data on screen.
             return ArrayToImage.convert(grid);
         }
         /// <summary>
@@ -536,7 +536,6 @@ namespace JALTAVIK {
             set {
                 utm = value;
                 utmBoxes[0].Text = utm.X.ToString("f2");
-                // Only the first Progress in the list is passed on to the rebuild.
                 utmBoxes[1].Text = utm.Y.ToString("f2");
             }
         }
